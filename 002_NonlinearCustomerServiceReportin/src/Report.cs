@@ -451,8 +451,15 @@ namespace Nonlinear.CustomerService.Reporting
             xmlWriter.WriteElementString("PrivateMemorySize", currentProcess.PrivateMemorySize64.ToString(CultureInfo.InvariantCulture));
             xmlWriter.WriteElementString("WorkingSet", currentProcess.WorkingSet64.ToString(CultureInfo.InvariantCulture));
             xmlWriter.WriteElementString("PeakWorkingSet", currentProcess.PeakWorkingSet64.ToString(CultureInfo.InvariantCulture));
-            xmlWriter.WriteElementString("MinWorkingSet", currentProcess.MinWorkingSet.ToString());
-            xmlWriter.WriteElementString("MaxWorkingSet", currentProcess.MaxWorkingSet.ToString());
+            try
+            {
+                xmlWriter.WriteElementString("MinWorkingSet", currentProcess.MinWorkingSet.ToString());
+                xmlWriter.WriteElementString("MaxWorkingSet", currentProcess.MaxWorkingSet.ToString());
+            }
+            catch (Win32Exception ex)
+            {
+                xmlWriter.WriteElementString("Exception", ex.ToString());
+            }
             xmlWriter.WriteElementString("NumberOfThreads", currentProcess.Threads.Count.ToString(CultureInfo.InvariantCulture));
             xmlWriter.WriteElementString("StartTime", currentProcess.StartTime.ToString("o", CultureInfo.InvariantCulture));
             xmlWriter.WriteElementString("CurrentTime", DateTime.Now.ToString("o", CultureInfo.InvariantCulture));
