@@ -37,6 +37,15 @@ namespace Tests
         }
 
         [Fact]
+        public void ReportViaWebFailsWhileTheServiceIsStopped()
+        {
+            var report = Compose("<crs:Details>not sent</crs:Details>");
+
+            Assert.False(report.ReportViaWeb());
+            Assert.StartsWith("<crs:Resend><crs:Problem type=\"SOAP\">", report.ResendNodes);
+        }
+
+        [Fact]
         public void DetailsAndContactRefuseNull()
         {
             var report = new Report();

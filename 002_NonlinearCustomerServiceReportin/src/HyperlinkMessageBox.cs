@@ -24,7 +24,8 @@ namespace Nonlinear.CustomerService.Reporting
             AutoSizeMode = AutoSizeMode.GrowAndShrink;
             Padding = new Padding(12);
 
-            var message = new LinkLabel { Text = text, AutoSize = true, MaximumSize = new Size(400, 0), Location = new Point(12, 12) };
+            var message = new LinkLabel { Text = text, Location = new Point(12, 12) };
+            message.Size = TextRenderer.MeasureText(text, message.Font, new Size(400, 0), TextFormatFlags.WordBreak) + new Size(8, 8);
             foreach (Match match in address.Matches(text))
                 message.Links.Add(match.Index, match.Length, match.Value);
             message.LinkClicked += (sender, e) => Process.Start((string)e.Link.LinkData);

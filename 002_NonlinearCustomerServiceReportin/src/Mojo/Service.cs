@@ -35,6 +35,7 @@ namespace Nonlinear.CustomerService.Reporting.Mojo
         }
 
         [SoapDocumentMethod(Namespace + "CheckForApplicableUpdates", RequestNamespace = Namespace, ResponseNamespace = Namespace, Use = SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
+        [return: XmlElement(IsNullable = true)]
         public string CheckForApplicableUpdates(string assemblyName, string assemblyVersion, string securityId, string operatingSystem)
         {
             return (string)Invoke("CheckForApplicableUpdates", new object[] { assemblyName, assemblyVersion, securityId, operatingSystem })[0];
