@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml.Linq;
-using Agilent.MassSpectrometry.DataAnalysis;
-using Agilent.MassSpectrometry.DataAnalysis.Embedded.Processors.Profiled.Mass;
-using Agilent.MassSpectrometry.DataAnalysis.Embedded.Processors.Centroid.PostMs;
 using System.Windows.Forms;
 using Microsoft.Win32;
 

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using Agilent.MassSpectrometry.DataAnalysis;
 
-using Agilent.MassSpectrometry.DataAnalysis.Embedded.Processors.Profiled.Mass;
-using Agilent.MassSpectrometry.DataAnalysis.Embedded.Processors.Centroid.PostMs;
 
 using System.Windows.Forms;
 using Microsoft.Win32;

@@ -26,4 +26,13 @@ namespace WcfRawDataReaderClient
         bool Deactivate(WizardDirection direction);
         void Activate(WizardDirection direction);
     }
+
+    /// <summary>
+    /// The way the wizard moves between pages.
+    /// </summary>
+    internal enum WizardDirection
+    {
+        Forward,
+        Back
+    }
 }

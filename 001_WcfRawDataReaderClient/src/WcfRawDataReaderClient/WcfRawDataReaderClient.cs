@@ -40,4 +40,30 @@ namespace WcfRawDataReaderClient
             return new Dictionary<string, object> { { "filename", filename }, { "importedDataTypeIndicatorTag", importedDataTypeIndicatorTag } };
         }
     }
+
+    internal static class ImportExportHelper
+    {
+        /// <summary>
+        /// One scan as named values, under the keys that PostProcessMS and PostProcessMsms read
+        /// back; the enums go out by name, since the host does not know the proxy's types.
+        /// </summary>
+        public static IDictionary<string, object> FormatForOutput(IScanData scan)
+        {
+            return new Dictionary<string, object> {
+                { "masses", scan.Masses },
+                { "intensities", scan.Intensities },
+                { "retentionTime", scan.RetentionTime },
+                { "scanNumber", scan.ScanNumber },
+                { "precursor", scan.PrecursorMz },
+                { "percentComplete", scan.PercentComplete },
+                { "dataType", scan.IndicatedDataType.ToString() },
+                { "polarity", scan.IonizationPolarity.ToString() }
+            };
+        }
+
+        public static T Get<T>(this IDictionary<string, object> data, string key)
+        {
+            return (T)data[key];
+        }
+    }
 }
