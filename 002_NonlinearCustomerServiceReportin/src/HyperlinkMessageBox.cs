@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
 using System.Text.RegularExpressions;
@@ -28,7 +29,7 @@ namespace Nonlinear.CustomerService.Reporting
             message.Size = TextRenderer.MeasureText(text, message.Font, new Size(400, 0), TextFormatFlags.WordBreak) + new Size(8, 8);
             foreach (Match match in address.Matches(text))
                 message.Links.Add(match.Index, match.Length, match.Value);
-            message.LinkClicked += (sender, e) => Process.Start((string)e.Link.LinkData);
+            message.LinkClicked += (sender, e) => OpenLink((string)e.Link.LinkData);
             Icon systemIcon = SystemIconOf(icon);
             if (systemIcon != null)
             {
@@ -42,6 +43,20 @@ namespace Nonlinear.CustomerService.Reporting
             Controls.Add(ok);
             AcceptButton = ok;
             CancelButton = ok;
+        }
+
+        /// <summary>
+        /// Where no program opens the address, the box stays as it is.
+        /// </summary>
+        private static void OpenLink(string link)
+        {
+            try
+            {
+                Process.Start(link);
+            }
+            catch (Win32Exception)
+            {
+            }
         }
 
         private static Icon SystemIconOf(MessageBoxIcon icon)
