@@ -42,7 +42,7 @@ namespace WcfRawDataReaderClient
                     { MaxReceivedMessageSize = maxMessageSize, MaxBufferSize = maxMessageSize, ReaderQuotas = XmlDictionaryReaderQuotas.Max };
                 var client = new RemoteSideReaderClient(binding, new EndpointAddress(address));
                 try {
-                    // Under Mono this connects.
+                    // Under Mono, adding this handler already creates the channel and connects.
                     ((ICommunicationObject)client).Closed += (sender, e) => service.StandardInput.Close();
                     client.Open(fileName, parameters);
                     return client;
