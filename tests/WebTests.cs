@@ -56,6 +56,26 @@ namespace Tests
         }
 
         [Fact]
+        public void ServiceBehindAProxyIsReachedThroughTheSystemProxy()
+        {
+            var settings = Nonlinear.CustomerService.Reporting.Properties.Settings.Default;
+            const string url = "Nonlinear_CustomerService_Reporting_Mojo_Service";
+            object direct = settings[url];
+            settings[url] = "http://mojo.invalid:8731/Mojo/Service.asmx"; // a host that only the proxy reaches
+            try
+            {
+                Assert.False(ReportingTests.Compose("<crs:Details/>").WebReachable);
+                Environment.SetEnvironmentVariable("http_proxy", "http://localhost:8731");
+                Assert.True(ReportingTests.Compose("<crs:Details/>").WebReachable);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("http_proxy", null);
+                settings[url] = direct;
+            }
+        }
+
+        [Fact]
         public void UpdatesAreFoundForAnOlderVersionOnly()
         {
             Assert.Equal(new Uri("http://localhost:8731/updates/ReportingExample/"), Updates.CheckForUpdates("ReportingExample", "1.0.0.0", null, "Unix"));

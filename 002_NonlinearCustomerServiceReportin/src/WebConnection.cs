@@ -23,7 +23,7 @@ namespace Nonlinear.CustomerService.Reporting
             }
             catch (WebException)
             {
-                service.Proxy = new WebProxy();
+                service.Proxy = WebRequest.GetSystemWebProxy();
                 service.Proxy.Credentials = CredentialCache.DefaultCredentials;
             }
             return service;
