@@ -246,7 +246,7 @@ namespace Nonlinear.CustomerService.Reporting
             content = content.Replace("\n", System.Uri.HexEscape('\n'));
 
             string mailtourl = string.Format(CultureInfo.InvariantCulture,
-                "mailto:{0}&Subject={1}&Body={3}&Attachment={2}", address, subject, attachment, content);
+                "mailto:{0}?Subject={1}&Body={3}&Attachment={2}", address, subject, attachment, content);
             try
             {
                 Process.Start(mailtourl);
@@ -500,10 +500,10 @@ namespace Nonlinear.CustomerService.Reporting
             xmlWriter.WriteStartElement(rootElementName);
             try
             {
-                var os = new ManagementObjectSearcher(string.Format(CultureInfo.InvariantCulture,
-                    "Select * from {0}", queryObject));
-
-                foreach (ManagementObject management in os.Get())
+                using (var os = new ManagementObjectSearcher(string.Format(CultureInfo.InvariantCulture,
+                    "Select * from {0}", queryObject)))
+                using (var results = os.Get())
+                foreach (ManagementObject management in results)
                 {
                     xmlWriter.WriteStartElement(elementName);
                     try
