@@ -113,7 +113,7 @@ namespace Nonlinear.CustomerService.Reporting
         {
             code = code.Replace(" ", "");
             code = code.Replace("-", "");
-            code = code.Replace("I", "1"); // The only ambiguity
+            code = code.ToUpperInvariant().Replace("I", "1"); // The only ambiguity
             return code;
         }
 
