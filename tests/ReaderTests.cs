@@ -131,8 +131,8 @@ namespace Tests
         {
             var service = new FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AgilentQTofFolderReaderServiceMerged.exe"));
 
-            Assert.Throws<RemoteServerFaileToStartException>(() => new ApplicationSideReader(folder, null, new FileInfo("missing.exe")));
-            Assert.Throws<RemoteServerFaileToStartException>(() => new ApplicationSideReader(Path.Combine(folder, "AcqData"), null, service));
+            Assert.Throws<RemoteServerFailedToStartException>(() => new ApplicationSideReader(folder, null, new FileInfo("missing.exe")));
+            Assert.Throws<RemoteServerFailedToStartException>(() => new ApplicationSideReader(Path.Combine(folder, "AcqData"), null, service));
             Assert.True(NoServiceProcessLeft());
         }
 

@@ -19,7 +19,7 @@ namespace WcfRawDataReaderClient
 			// construction fails.
 			reader = RemoteServer.Start(filename, parameters, servicePath.FullName, additionalCommandLineArguments);
 			if (reader == null) {
-				throw new RemoteServerFaileToStartException("Could not open reader");
+				throw new RemoteServerFailedToStartException("Could not open reader");
 			}
 		}
 		

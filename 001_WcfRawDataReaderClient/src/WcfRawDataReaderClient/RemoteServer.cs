@@ -80,9 +80,9 @@ namespace WcfRawDataReaderClient
         }
     }
 
-    internal class RemoteServerFaileToStartException : Exception
+    internal class RemoteServerFailedToStartException : Exception
     {
-        public RemoteServerFaileToStartException(string message) : base(message)
+        public RemoteServerFailedToStartException(string message) : base(message)
         {
         }
     }
