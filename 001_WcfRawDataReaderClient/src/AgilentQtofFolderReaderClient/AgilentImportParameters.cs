@@ -29,7 +29,7 @@ namespace AgilentQtofFolderReaderClient
                 // An underscore replaces the decimal point so the tag holds no extra dot, e.g. 2.5
                 // gives ".F2_5" and 3 gives ".F3".
                 invariant.NumberFormat.NumberDecimalSeparator = "_";
-                return String.Format((IFormatProvider) invariant, ".F{0}", FilterStrengthMultiplier);
+                return String.Format(invariant, ".F{0}", FilterStrengthMultiplier);
             }
         }
 

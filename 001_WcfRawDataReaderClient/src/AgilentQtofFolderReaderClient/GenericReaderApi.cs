@@ -35,8 +35,8 @@ namespace AgilentQtofFolderReaderClient
             var executingAssembly = Assembly.GetExecutingAssembly();
             var executionPath = Path.GetDirectoryName(executingAssembly.Location);
 
-            var fulLServicePath = new FileInfo(Path.Combine(executionPath, ServiceExecutable));
-            var reader = new ApplicationSideReader(fileName, parameters, fulLServicePath);
+            var fullServicePath = new FileInfo(Path.Combine(executionPath, ServiceExecutable));
+            var reader = new ApplicationSideReader(fileName, parameters, fullServicePath);
             var agilentParameters = AgilentImportParameters.FromByteArray(parameters);
             return new AgilentApplicationSideReaderWrapper(reader, agilentParameters);
         }

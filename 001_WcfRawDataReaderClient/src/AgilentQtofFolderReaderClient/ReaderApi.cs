@@ -57,7 +57,7 @@ namespace AgilentQtofFolderReaderClient
                 dataFiles.Sort((f1, f2) => StringComparer.OrdinalIgnoreCase.Compare(f1.Name, f2.Name));
                 // Files are opened all at once, read-only and shared for reading; the caller owns
                 // every returned stream and must dispose each one.
-                return dataFiles.Select(f => f.Open(FileMode.Open, FileAccess.Read, FileShare.Read)).Cast<Stream>();
+                return dataFiles.Select(f => f.Open(FileMode.Open, FileAccess.Read, FileShare.Read));
             }
             catch (ArgumentException ex)
             {
@@ -87,8 +87,8 @@ namespace AgilentQtofFolderReaderClient
         {
             // Only readers made by CreateReader are accepted; any other IDisposable fails this
             // cast with InvalidCastException.
-            var reader2 = (ApplicationSideReader) reader;
-            return reader2.TryReadNext();
+            var applicationSideReader = (ApplicationSideReader) reader;
+            return applicationSideReader.TryReadNext();
         }
 
         [Export("Nonlinear.Rothbury.Lcms.MsDataImportCreateJobMethod")]

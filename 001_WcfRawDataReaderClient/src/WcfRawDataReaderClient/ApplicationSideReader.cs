@@ -7,8 +7,6 @@ using nonlinear.wcfrawdatareaderservice;
 
 namespace WcfRawDataReaderClient
 {
-	using RemoteSideReaderClient = nonlinear.wcfrawdatareaderservice.RemoteSideReaderClient;
-
 	internal sealed class ApplicationSideReader : IApplicationSideReader, IDisposable 
 	{
 		private readonly RemoteSideReaderClient reader;
@@ -43,14 +41,14 @@ namespace WcfRawDataReaderClient
         {
 			var result = reader.PreviewFile(fileName);
 
-			var out_ = new Dictionary<string, object>();
+			var preview = new Dictionary<string, object>();
 			// Names and values are parallel arrays paired by index, so ParameterValues must be at
 			// least as long as ParameterNames.
 			for (var i = 0; i < result.ParameterNames.Length; i++) 
 			{
-				out_.Add(result.ParameterNames[i], result.ParameterValues[i]);
+				preview.Add(result.ParameterNames[i], result.ParameterValues[i]);
 			}
-            return out_;
+            return preview;
         }
 
 		public IDictionary<string, object> PostProcessMS(IDictionary<string, object> data) {
