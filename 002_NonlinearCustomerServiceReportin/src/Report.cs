@@ -371,7 +371,7 @@ namespace Nonlinear.CustomerService.Reporting
                     WriteScreenDetails(xmlWriter);
                     WriteCpuDetails(xmlWriter);
                     WriteMemoryDetails(xmlWriter);
-                    WriteProcessEviroment(xmlWriter);
+                    WriteProcessEnvironment(xmlWriter);
                     WriteGraphicsDetails(xmlWriter);
                 }
                 xmlWriter.WriteEndElement();
@@ -444,7 +444,7 @@ namespace Nonlinear.CustomerService.Reporting
             xmlWriter.WriteEndElement();
         }
 
-        private static void WriteProcessEviroment(XmlWriter xmlWriter)
+        private static void WriteProcessEnvironment(XmlWriter xmlWriter)
         {
             xmlWriter.WriteStartElement("Process");
             Process currentProcess = Process.GetCurrentProcess();
@@ -470,25 +470,25 @@ namespace Nonlinear.CustomerService.Reporting
         {
             var dom = new XmlDocument();
             var assembly = Assembly.GetExecutingAssembly();
-            const string cn = "Nonlinear.CustomerService.Reporting.ContactNode.xml";
-            dom.Load(assembly.GetManifestResourceStream(cn));
+            const string contactNodeResource = "Nonlinear.CustomerService.Reporting.ContactNode.xml";
+            dom.Load(assembly.GetManifestResourceStream(contactNodeResource));
 
-            XmlNode node = dom.SelectSingleNode("/crp:contact/crp:program/@name", namespaceManager);
-            node.InnerText = programName;
+            XmlNode programNameNode = dom.SelectSingleNode("/crp:contact/crp:program/@name", namespaceManager);
+            programNameNode.InnerText = programName;
 
-            XmlNode node2 = dom.SelectSingleNode("/crp:contact/crp:program/crp:command_line",namespaceManager);
-            node2.InnerText = Environment.CommandLine;
+            XmlNode commandLineNode = dom.SelectSingleNode("/crp:contact/crp:program/crp:command_line",namespaceManager);
+            commandLineNode.InnerText = Environment.CommandLine;
 
-            XmlNode node3 = dom.SelectSingleNode("/crp:contact/crp:program/crp:product", namespaceManager);
-            node3.InnerText = ProgramVersionInfo.Product?? "unknown";
+            XmlNode productNode = dom.SelectSingleNode("/crp:contact/crp:program/crp:product", namespaceManager);
+            productNode.InnerText = ProgramVersionInfo.Product?? "unknown";
 
-            XmlNode node4 = dom.SelectSingleNode("/crp:contact/crp:program/crp:version", namespaceManager);
-            node4.InnerText = ProgramVersionInfo.Version != null ? ProgramVersionInfo.Version.ToString() : "unknown";
+            XmlNode versionNode = dom.SelectSingleNode("/crp:contact/crp:program/crp:version", namespaceManager);
+            versionNode.InnerText = ProgramVersionInfo.Version != null ? ProgramVersionInfo.Version.ToString() : "unknown";
 
             if (securityId != null)
             {
-                XmlNode node5 = dom.SelectSingleNode("/crp:contact/crp:program/crp:dongle", namespaceManager);
-                node5.InnerText = securityId;
+                XmlNode dongleNode = dom.SelectSingleNode("/crp:contact/crp:program/crp:dongle", namespaceManager);
+                dongleNode.InnerText = securityId;
             }
 
             return dom.DocumentElement;
@@ -500,9 +500,9 @@ namespace Nonlinear.CustomerService.Reporting
             xmlWriter.WriteStartElement(rootElementName);
             try
             {
-                using (var os = new ManagementObjectSearcher(string.Format(CultureInfo.InvariantCulture,
+                using (var searcher = new ManagementObjectSearcher(string.Format(CultureInfo.InvariantCulture,
                     "Select * from {0}", queryObject)))
-                using (var results = os.Get())
+                using (var results = searcher.Get())
                 foreach (ManagementObject management in results)
                 {
                     xmlWriter.WriteStartElement(elementName);
