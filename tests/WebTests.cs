@@ -59,9 +59,9 @@ namespace Tests
         public void ServiceBehindAProxyIsReachedThroughTheSystemProxy()
         {
             var settings = Nonlinear.CustomerService.Reporting.Properties.Settings.Default;
-            const string url = "Nonlinear_CustomerService_Reporting_Mojo_Service";
-            object direct = settings[url];
-            settings[url] = "http://mojo.invalid:8731/Mojo/Service.asmx"; // a host that only the proxy reaches
+            const string urlSetting = "Nonlinear_CustomerService_Reporting_Mojo_Service";
+            object direct = settings[urlSetting];
+            settings[urlSetting] = "http://mojo.invalid:8731/Mojo/Service.asmx"; // a host that only the proxy reaches
             try
             {
                 Assert.False(ReportingTests.Compose("<crs:Details/>").WebReachable);
@@ -71,7 +71,7 @@ namespace Tests
             finally
             {
                 Environment.SetEnvironmentVariable("http_proxy", null);
-                settings[url] = direct;
+                settings[urlSetting] = direct;
             }
         }
 
